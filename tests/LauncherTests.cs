@@ -4,12 +4,14 @@ using System.IO;
 using Xunit;
 
 // Runs the built LaunchFramework.exe under mono, as a user does, with the registry in a temporary folder.
-public class LauncherTests
+public class LauncherTests : IDisposable
 {
     readonly string dir = Directory.CreateTempSubdirectory().FullName;
     string App => Path.Combine(dir, "app");
     string RunOnce => Path.Combine(dir, "reg/LocalMachine/software/microsoft/windows/currentversion/runonce");
     string Value => Path.Combine(RunOnce, "values.xml");
+
+    public void Dispose() => Directory.Delete(dir, true);
 
     int Run(bool key, params string[] args)
     {
