@@ -27,9 +27,9 @@ namespace LaunchFramework
                     if (idx == 0)
                         fileName = arg[0].ToString();
 
-                    //arragnge rest args into one string
+                    //arragnge rest args into one string, quoting those with spaces
                     else
-                        arguments += arg[idx] + " ";
+                        arguments += (arg[idx].Contains(" ") ? "\"" + arg[idx] + arg[idx].Substring(arg[idx].TrimEnd('\\').Length) + "\"" : arg[idx]) + " ";
                     ++idx;
 
                 }

@@ -36,8 +36,8 @@ public class LauncherTests : IDisposable
     [Fact]
     public void LaunchesProgramBesideItWithArgumentsAndWaits()
     {
-        Assert.Equal(0, Run(false, "child.sh", "/q", "/norestart"));
-        Assert.Equal("/q\n/norestart\n", File.ReadAllText(Path.Combine(App, "out.txt")));
+        Assert.Equal(0, Run(false, "child.sh", "/q", "/norestart", @"My Dir\"));
+        Assert.Equal("/q\n/norestart\nMy Dir\\\n", File.ReadAllText(Path.Combine(App, "out.txt")));
     }
 
     [Fact]
