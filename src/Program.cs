@@ -25,7 +25,7 @@ namespace LaunchFramework
                 {
                     //first arg is the command to launch
                     if (idx == 0)
-                        fileName = arg[0].ToString();
+                        fileName = arg[0];
 
                     //arragnge rest args into one string, quoting those with spaces
                     else
