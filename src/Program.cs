@@ -29,7 +29,7 @@ namespace LaunchFramework
 
                     //arragnge rest args into one string, quoting those with spaces
                     else
-                        arguments += (arg[idx].Contains(" ") ? "\"" + arg[idx] + arg[idx].Substring(arg[idx].TrimEnd('\\').Length) + "\"" : arg[idx]) + " ";
+                        arguments += (s.Contains(" ") ? "\"" + s + s.Substring(s.TrimEnd('\\').Length) + "\"" : s) + " ";
                     ++idx;
 
                 }
